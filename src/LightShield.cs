@@ -17,8 +17,8 @@ public class LightShield : MonoBehaviour {
     ParticleSystem.EmissionModule e;
     public static int activeFields = 0;
 
-	// Use this for initialization
-	void Start () {
+	// Awake, so the modules are set before OnEnable starts the emission ramp.
+	void Awake () {
         p = GetComponent<ParticleSystem>();
         o = GetComponent<NavMeshObstacle>();
         s = p.shape;
