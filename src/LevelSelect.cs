@@ -167,6 +167,7 @@ public class LevelSelect : MonoBehaviour {
     /// </summary>
     public void PlayInfinity()
     {
+        checkShared();
         if (InfinityText.color == Color.white)
         {
             StartCoroutine(Fade("Infinity"));
