@@ -22,12 +22,12 @@ public class InfinitySpawner : MonoBehaviour {
     private int enemycount;//0-40
     private void OnEnable()
     {
-        // Unless levels are unlocked, this scene only stays loaded when LevelSelect.shared equals
-        // 37.
+        // Unless levels are unlocked, this scene only stays loaded when the stored "SHR" equals
+        // 37, also in a new run that has not yet been through the level select.
         if (!Menu.AllOpened)
         {
             if (!Menu.UnlockAll)
-                if (LevelSelect.shared != 37)
+                if (PlayerPrefs.GetInt("SHR") != 37)
                     SceneManager.LoadScene("LevelSelect");
         }
         Player.died += stop;
