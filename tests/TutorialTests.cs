@@ -1,0 +1,73 @@
+using System.Linq;
+using SecPlayerPrefs;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : GameTest
+{
+    public class Stats { public int Best; public string Name; }
+
+    [Fact]
+    public void TriangulatorCutsSimplePolygonsOfEitherWinding()
+    {
+        Vector2[] sq = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
+        Vector2[] l = { new Vector2(0, 0), new Vector2(2, 0), new Vector2(2, 1), new Vector2(1, 1), new Vector2(1, 2), new Vector2(0, 2) };
+        Assert.Equal(new[] { 3, 2, 1, 1, 0, 3 }, new Triangulator(sq).Triangulate());
+        Assert.Equal(new[] { 0, 1, 2, 2, 3, 0 }, new Triangulator(sq.Reverse().ToArray()).Triangulate());
+        Assert.Equal(new[] { 0, 5, 3, 3, 2, 0, 5, 4, 3, 2, 1, 0 }, new Triangulator(l).Triangulate());
+        Assert.Equal(new[] { 5, 0, 2, 2, 3, 5, 0, 1, 2, 3, 4, 5 }, new Triangulator(l.Reverse().ToArray()).Triangulate());
+        Assert.Empty(new Triangulator(sq.Take(2).ToArray()).Triangulate());
+    }
+
+    [Fact]
+    public void SecureDataManagerLoadsWhatAnotherSaved()
+    {
+        new SecureDataManager<Stats>("st").Save(new Stats { Best = 7, Name = "Ёж" });
+        Restart();
+        Stats s = new SecureDataManager<Stats>("st").Get();
+        Assert.Equal(7, s.Best);
+        Assert.Equal("Ёж", s.Name);
+        Assert.Equal(0, new SecureDataManager<Stats>("none").Get().Best);
+    }
+
+    [Fact]
+    public void LightMeshStopsAtObstaclesAndEcoFollowsTheNearest()
+    {
+        FieldOfView f = null, e = null;
+        Shadow s = null;
+        Engine.Build(() =>
+        {
+            GameObject wall = new GameObject("Wall", typeof(BoxCollider));
+            wall.layer = 8;
+            wall.tag = "Obstacle";
+            wall.transform.position = new Vector3(0, 0, 5.5f);
+            wall.GetComponent<BoxCollider>().size = new Vector3(2, 1, 1);
+            new GameObject("Off mask", typeof(BoxCollider)).transform.position = new Vector3(-2, 0, 3);
+            GameObject g = new GameObject("Light", typeof(MeshFilter));
+            foreach (int i in new[] { 0, 1 })
+            {
+                e = f;
+                f = g.AddComponent<FieldOfView>();
+                f.viewMeshFilter = g.GetComponent<MeshFilter>();
+                f.viewRadius = 10; f.viewAngle = 90; f.meshResolution = 1; f.edgeResolveIterations = 6; f.edgeDstThreshold = 0.5f; f.obstacleMask = 1 << 8;
+            }
+            s = new GameObject("Shadow", typeof(MeshFilter), typeof(Shadow)).GetComponent<Shadow>();
+        });
+        Engine.Frame();
+        Vector3[] v = f.viewMeshFilter.mesh.vertices;
+        Assert.Equal(96, v.Length);
+        Assert.Equal(Vector3.zero, v[0]);
+        Assert.Equal(25, v.Count(p => p.z == 5 && Mathf.Abs(p.x) < 1));
+        Assert.True(v.Count(p => p.z == 5 && Mathf.Abs(p.x) > 0.99f) == 2 && v.All(p => p.magnitude < 10.001f));
+        Vector3[] sv = s.GetComponent<MeshFilter>().mesh.vertices;
+        Assert.Equal(new[] { new Vector3(7, 0, 7), new Vector3(1, 0, 5), new Vector3(-1, 0, 5), Vector3.zero }, new[] { sv[4], sv[9], sv[10], sv[11] });
+        f.FindAllObstacles();
+        e.EcoMode();
+        Engine.Frame();
+        Assert.Equal(new[] { 1.45f, 2.25f }, new[] { f.meshResolution, e.meshResolution }.Select(x => (float)System.Math.Round(x, 2)));
+        f.transform.position = s.transform.position = new Vector3(0, 0, 2);
+        Engine.Frame();
+        Assert.Equal(new[] { 2f, 3.25f }, new[] { f.meshResolution, e.meshResolution });
+        Assert.Equal(new Vector3(7, 0, 9), s.GetComponent<MeshFilter>().mesh.vertices[4]);
+    }
+}
