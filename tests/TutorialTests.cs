@@ -70,4 +70,51 @@ public class TutorialTests : GameTest
         Assert.Equal(new[] { 2f, 3.25f }, new[] { f.meshResolution, e.meshResolution });
         Assert.Equal(new Vector3(7, 0, 9), s.GetComponent<MeshFilter>().mesh.vertices[4]);
     }
+
+    [Fact]
+    public void TutorialLeadsToKeyThenExitAndTogglesItsTips()
+    {
+        Start();
+        Play("wait 5", "click Menu Play LevelSelect", "wait 3", "click LevelSelect LoadLevel 1", "wait 1", "touch 360 418", "wait 5");
+        Transform light = GameObject.Find("TutorialLight").transform, loop = GameObject.Find("TutorialLight1").transform;
+        TextMesh text = Find<TextMesh>("FloorText");
+        Player player = Find<Player>("Player");
+        GameObject info = Find<GameManager>("GameManager").Info, page = Scenes.Find("TutorialPage");
+        float back = 9;
+        for (int i = 0; i < 150; i++, Engine.Frame()) back = System.Math.Min(back, loop.position.z);
+        Assert.InRange(light.position.z, -0.6f, -0.45f);
+        Assert.True(back < 2.5f && text.text == "KEY");
+        Play("touch 360 640", "wait 3");
+        back = 9;
+        for (int i = 0; i < 150; i++, Engine.Frame()) back = System.Math.Min(back, loop.position.z);
+        Assert.True(back > 3.1f && light.position.z > 3.1f && text.text == "EXIT");
+        Assert.Equal(0.63f, text.GetComponent<Renderer>().material.color.a, 2);
+        Play("touch 637 862", "wait 2.5");
+        Assert.True(text.GetComponent<Instructions>().fromColor <= 0 && page.activeSelf && !player.enabled);
+        Play("release", "click Info SwitchI", "wait 0.4");
+        Assert.True(page.activeSelf && !player.enabled);
+        Play("wait 0.2");
+        Assert.True(!page.activeSelf && player.enabled);
+        TutorialZone z = info.GetComponent<TutorialZone>();
+        System.Func<string> tips = () => string.Join("|", Enumerable.Range(0, 5).Select(i =>
+        {
+            info.SetActive(false);
+            z.TutorialForLevel = (TutorialZone.Level)i;
+            info.SetActive(true);
+            return z.t.text;
+        }));
+        Assert.Matches("^Touch.*enemies.*obstacles.*skip.*difficulty", tips().Replace("\n", " "));
+        Assert.NotEqual("ru", z.t.font?.name);
+        GameManager.fails = 7;
+        info.SetActive(false);
+        info.SetActive(true);
+        Assert.True(z.t.text.Contains("skip") && z.SkipIm.enabled);
+        Restart();
+        Start(SystemLanguage.Russian);
+        Play("wait 5", "click Menu Play LevelSelect", "wait 3", "click LevelSelect LoadLevel 1", "wait 1");
+        info = Find<GameManager>("GameManager").Info;
+        z = info.GetComponent<TutorialZone>();
+        Assert.Matches("^Нажмите.*враги.*укрытиями.*пропустить.*сложность", tips().Replace("\n", " "));
+        Assert.Equal("ru", z.t.font.name);
+    }
 }
