@@ -10,7 +10,7 @@ public static class Program
     public static void Main(string[] args)
     {
         string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
-        string data = Path.Combine(home == "" ? Directory.GetCurrentDirectory() : home, "LastLight");
+        string data = Path.Combine(home == "" ? Directory.GetCurrentDirectory() : home, "TopDownGame");
         Directory.CreateDirectory(data);
         Engine.Reset(data);
         if (args.Length > 0) Engine.SetLanguage((SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[0], true));

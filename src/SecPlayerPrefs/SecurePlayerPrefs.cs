@@ -13,7 +13,7 @@ namespace SecPlayerPrefs
 {
     public static class SecurePlayerPrefs
     {
-        private const string Passphrase = "LastLight.SecurePlayerPrefs";
+        private const string Passphrase = "SecPlayerPrefs: values kept from casual reading";
 
         public static bool HasKey(string key)
         {
