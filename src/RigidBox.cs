@@ -10,6 +10,8 @@ public class RigidBox : MonoBehaviour {
 		o = GetComponent<NavMeshObstacle> ();
 	}
 	void OnCollisionStay(Collision collision) {
+		if(!entered && (collision.collider.tag == "Player" || collision.collider.tag == "Box"))
+			StartCoroutine (OnEnter ());
 	}
 	void OnCollisionExit(Collision collision) {
 		if(collision.collider.tag == "Player" || collision.collider.tag == "Box")
@@ -24,5 +26,6 @@ public class RigidBox : MonoBehaviour {
 			yield return null;
 		}
 		o.enabled = false;
+		entered = false;
 	}
 }
