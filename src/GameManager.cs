@@ -275,7 +275,7 @@ public class GameManager : MonoBehaviour {
         else
             Application.targetFrameRate = 60;
         
-        if (!Menu.DisableEffects)
+        if (Menu.DisableEffects)
         {
             lowfpslevels = 0;
         }
