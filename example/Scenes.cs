@@ -162,7 +162,7 @@ public static class Scenes
         g.tag = "GameManager";
         Engine.TieClip(g.GetComponent<Animator>(), "skip", "LoadNextLevel");
         GameManager gm = g.GetComponent<GameManager>();
-        gm.WatchIcon = Picture("WatchIcon", g.transform, true);
+        gm.WatchIcon = Picture("WatchIcon", g.transform, false);
         gm.LevelName = Label("LevelName", g.transform, "");
         gm.Info = Make("Info", g.transform, Vector3.zero, typeof(TutorialZone));
         TutorialZone z = gm.Info.GetComponent<TutorialZone>();
