@@ -152,7 +152,7 @@ public class PartsTests : GameTest
     {
         Start();
         Play("wait 3");
-        LevelSelect.shared = 37;
+        PlayerPrefs.SetInt("SHR", 37);
         SceneManager.LoadScene("Infinity");
         Engine.Frame();
         Find<InfinitySpawner>("InfinitySpawner").Enemy.GetComponent<Enemy>().Walking = false;
