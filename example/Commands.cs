@@ -83,7 +83,7 @@ public static class Commands
     {
         GameObject g = Find(name);
         if (g == null) return;
-        Console.WriteLine(g.name + (g.activeInHierarchy ? " active" : " inactive") + " at " + g.transform.position);
+        Console.WriteLine(g.name + (g.activeInHierarchy ? " active" : " inactive") + " at " + g.transform.position + " turned " + g.transform.eulerAngles);
         Describe(g.transform);
     }
 
@@ -96,6 +96,8 @@ public static class Commands
         if (text != null) Console.WriteLine(name + " text \"" + (text.text ?? "").Replace("\n", "\\n") + "\" " + text.color);
         if (toggle != null) Console.WriteLine(name + " toggle " + (toggle.isOn ? "on" : "off"));
         if (image != null) Console.WriteLine(name + " image " + (image.enabled ? "on" : "off"));
+        NavMeshObstacle obstacle = t.GetComponent<NavMeshObstacle>();
+        if (obstacle != null) Console.WriteLine(name + " obstacle " + (obstacle.enabled ? "on" : "off"));
         foreach (Transform child in t) Describe(child);
     }
 }

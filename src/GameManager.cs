@@ -280,6 +280,8 @@ public class GameManager : MonoBehaviour {
             lowfpslevels = 0;
         }
         StartCoroutine(FPSCounter());
+        // Static count, so it is reset here to drop shields counted in an earlier scene.
+        LightShield.activeFields = 0;
         lm = GameObject.FindGameObjectWithTag("LevelManager").GetComponent<LevelManager>();
         LevelName.text = t.name;
         a = GetComponent<Animator>();

@@ -5,8 +5,8 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-    const string Spike = "touch 637 861|wait 3|release", Laser = "axis 0 -1|wait 0.4|axis 1 0|wait 3|axis 0 0",
-        Enemy = "axis -1 0.6|wait 4|axis 0 0", Clear = "touch 360 640|wait 1|touch 360 1083|wait 2|release";
+    const string Spike = "touch 637 861|wait 3|release", Laser = "axis 0 -1|wait 3|axis 0 0",
+        Enemy = "axis -1 0.6|wait 6.5|axis -0.5 -1|wait 5|axis 0 0", Clear = "touch 360 640|wait 1|touch 360 1083|wait 2|release";
 
     // Starts the game, opens the given levels in level select and loads the first of them.
     LevelManager Open(params int[] levels)
@@ -64,6 +64,19 @@ public class LevelTests : GameTest
         Assert.Equal("You can change difficulty\nin settings.", Find<UnityEngine.UI.Text>("TutorialText").text);
         Play("click GameManager BackToMenu", "wait 0.1");
         Assert.True(Scene == "LevelSelect" && GameManager.fails == 0);
+    }
+
+    [Fact]
+    public void AShieldTakenAfterAShieldedDeathEndsAndTheSpikeItSitsInKillsTheBall()
+    {
+        Open(2);
+        Do("touch 139 197|wait 1|release|" + Laser);
+        Assert.True(Boom && Find<Collider>("Player").isTrigger);
+        Play("click GameManager RestartLevel", "wait 1");
+        Do("touch 139 197|wait 1|" + Spike);
+        Assert.True(!Boom && Find<Collider>("Player").isTrigger);
+        Play("wait 6");
+        Assert.True(Boom && !Find<Collider>("Player").isTrigger && GameManager.fails == 2);
     }
 
     [Fact]
@@ -145,8 +158,8 @@ public class LevelTests : GameTest
         NavMeshAgent enemy = Find<NavMeshAgent>("Enemy");
         Play("wait 2");
         Assert.Equal(0.25f, enemy.speed);
-        Do(Enemy.Replace("wait 4", "wait 2.5"));
-        Assert.True(enemy.speed > 3 && enemy.transform.position.z < 1 && Find<Player>("Player").l.range <= 0);
+        Do(Enemy.Replace("wait 5", "wait 2.5"));
+        Assert.True(enemy.speed > 3 && enemy.transform.position.x < -8 && Find<Player>("Player").l.range <= 0);
         Play("wait 2.5");
         Assert.Equal(0.25f, enemy.speed);
         Play("click GameManager RestartLevel", "wait 1");

@@ -13,107 +13,81 @@ public class PartsTests : GameTest
         return g;
     }
 
-    [Fact]
-    public void FloorButtonMovesTurnsAndTogglesItsPartsWhileBodiesStandOnIt()
+    // Starts the game and loads level 2 from the menu.
+    void Level()
     {
         Start();
         Play("wait 3");
         SceneManager.LoadScene("2");
         Play("wait 0.5");
-        Transform pile = GameObject.Find("Pile").transform, box = GameObject.Find("Box").transform, spike = GameObject.Find("Spike").transform;
-        Laser laser = Find<Laser>("Laser");
-        FloorButton button = Find<FloorButton>("FloorButton");
-        button.objects[0].waiting = 3;
-        button.rot = new[] { new FloorButton.RotatableObkects { obj = spike, angle = 90, speed = 180 } };
-        Find<Player>("Player").SetTo(At(2, -4));
-        Play("wait 1.3");
-        float z = pile.position.z;
-        Assert.True(pile.position.x > 4.85f && !pile.GetComponent<PileMove>().enabled && !laser.active);
-        Assert.Equal(90, spike.eulerAngles.y, 2);
-        box.position = At(2, -4);
-        Find<Player>("Player").SetTo(At(0, -4));
-        Play("wait 1.5");
-        Assert.True(!laser.active && pile.position.z == z);
-        box.position = At(-2, -1);
-        Play("wait 2.5");
-        Assert.True(laser.active && pile.position.x == 4 && pile.GetComponent<PileMove>().enabled);
     }
 
     [Fact]
-    public void LaserReflectsUpToItsLimitStopsAtSpikesKillsAndFades()
+    public void FloorButtonMovesTurnsAndTogglesItsPartsWhileBodiesStandOnIt()
     {
-        Laser laser = null;
-        GameObject enemy = null;
-        Engine.Build(() =>
-        {
-            laser = Make("Untagged", Vector3.zero, typeof(LineRenderer), typeof(Laser)).GetComponent<Laser>();
-            laser.transform.eulerAngles = new Vector3(0, 45, 0);
-            Make("Untagged", At(2.5f, 10), typeof(BoxCollider)).transform.localScale = new Vector3(1, 1, 20);
-            Make("Untagged", At(-2.5f, 10), typeof(BoxCollider)).transform.localScale = new Vector3(1, 1, 20);
-            Make("Spike", At(0, 12.5f), typeof(BoxCollider)).transform.localScale = new Vector3(4, 1, 1);
-            Make("Player", At(0, -9));
-            enemy = Make("Enemy", At(0, -3), typeof(SphereCollider), typeof(NavMeshAgent), typeof(Enemy));
-            enemy.GetComponent<Enemy>().particles = Engine.NewPrefab("Boom");
-            Make("Untagged", Vector3.zero, typeof(ParticleSystem)).transform.parent = enemy.transform;
-        });
+        Level();
+        Transform pile = GameObject.Find("Pile").transform;
+        Laser laser = Find<Laser>("Laser");
         LineRenderer line = laser.GetComponent<LineRenderer>();
-        Engine.Frame();
-        Assert.Equal(13, line.positions.Length);
-        Assert.True(Vector3.Distance(At(0, 12), line.positions[12]) < 0.01f);
-        laser.laserLimit = 2;
-        Engine.Frame();
-        Assert.Equal(7, line.positions.Length);
-        enemy.transform.position = At(1, 1);
-        Engine.Frame();
+        Play("touch 582 197", "wait 1.3");
+        Assert.True(pile.position.x > 4.85f && !pile.GetComponent<PileMove>().enabled && !laser.active && line.startWidth == 0);
+        Assert.Equal(90, GameObject.Find("Spike").transform.eulerAngles.y, 2);
+        Play("touch 360 197", "wait 2");
+        Assert.True(laser.active && line.startWidth == 0.1f && pile.position.x == 4 && pile.GetComponent<PileMove>().enabled);
+    }
+
+    [Fact]
+    public void TheBallPushesTheBoxWhoseObstacleIsOnWhileItMovesOntoTheFloorButton()
+    {
+        Level();
+        Transform box = GameObject.Find("Box").transform;
+        NavMeshObstacle o = box.GetComponent<NavMeshObstacle>();
+        Play("touch 360 363", "wait 1", "touch 0 363", "wait 1.5", "touch 0 529", "wait 1", "touch 471 529", "wait 1");
+        Assert.True(box.position.x > -1 && o.enabled);
+        Play("wait 1", "touch 471 662", "wait 1");
+        Assert.False(o.enabled);
+        Play("touch 582 662", "wait 1", "touch 582 253", "wait 2.5");
+        Assert.True(box.position.z < -4 && !Find<Laser>("Laser").active);
+        Assert.Equal(180, GameObject.Find("Spike").transform.eulerAngles.y, 2);
+        Play("touch 582 450", "wait 1");
+        Assert.False(Find<Laser>("Laser").active || o.enabled);
+    }
+
+    [Fact]
+    public void LaserReflectsOffTheWallKillsWhatItHitsAndStopsAtItsLimitOrASpike()
+    {
+        Level();
+        LineRenderer line = Find<LineRenderer>("Laser");
+        Assert.Equal(5, line.positions.Length);
+        Assert.True(Vector3.Distance(At(-4, -5.5f), line.positions[3]) < 0.01f && line.positions[4].z < -50);
+        GameObject enemy = GameObject.Find("Enemy");
+        enemy.transform.position = At(-2, -7.5f);
+        Play("wait 0.1");
         Assert.False(enemy.activeSelf);
-        laser.ChangeState();
-        Engine.Run(0.2f);
-        Assert.True(!laser.active && line.startWidth == 0);
-        laser.ChangeState();
-        Engine.Run(0.2f);
-        Assert.True(laser.active && line.startWidth == 0.1f);
+        line.GetComponent<Laser>().laserLimit = 1;
+        Play("wait 0.1");
+        Assert.Equal(4, line.positions.Length);
+        line.GetComponent<Laser>().laserLimit = 10;
+        GameObject.Find("Spike").transform.position = At(-2, -7.5f);
+        Play("wait 0.1");
+        Assert.Equal(7, line.positions.Length);
+        Assert.True(Vector3.Distance(At(-2.5f, -7), line.positions[6]) < 0.01f);
     }
 
     [Fact]
     public void PilesAndLocalMoversGoBackAndForthAndRotatorsSpin()
     {
-        GameObject pile = null, local = null;
-        Engine.Build(() =>
-        {
-            pile = Make("Untagged", Vector3.zero, typeof(PileMove), typeof(Rotate));
-            pile.GetComponent<PileMove>().ToPosition = new Vector3(3, 5, 0);
-            pile.GetComponent<Rotate>().speed = 90;
-            local = Make("Untagged", At(5, 5), typeof(LocalMovement));
-            local.transform.parent = Make("Untagged", At(5, 5)).transform;
-            local.GetComponent<LocalMovement>().ToPosition = At(0, 2);
-            local.GetComponent<LocalMovement>().smooth = true;
-        });
-        Engine.Run(1);
-        Assert.True(pile.transform.position.x > 2.85f && pile.transform.position.y == 0 && local.transform.localPosition.z > 1.5f);
-        Engine.Run(1);
-        Assert.True(pile.transform.position.x < 0.2f && local.transform.localPosition.z < 1);
-        Assert.Equal(180, pile.transform.eulerAngles.y, 2);
-    }
-
-    [Fact]
-    public void PushedBoxKeepsItsObstacleOnWhileMoving()
-    {
-        Rigidbody box = null, ball = null;
-        Engine.Build(() =>
-        {
-            box = Make("Box", Vector3.zero, typeof(BoxCollider), typeof(Rigidbody), typeof(NavMeshObstacle), typeof(RigidBox)).GetComponent<Rigidbody>();
-            box.GetComponent<NavMeshObstacle>().enabled = false;
-            ball = Make("Player", At(-0.9f, 0), typeof(SphereCollider), typeof(Rigidbody)).GetComponent<Rigidbody>();
-        });
-        NavMeshObstacle o = box.GetComponent<NavMeshObstacle>();
-        Engine.Run(0.1f);
-        Assert.False(o.enabled);
-        box.velocity = ball.velocity = At(2, 0);
-        Engine.Run(0.5f);
-        Assert.True(o.enabled);
-        box.velocity = Vector3.zero;
-        Engine.Frame();
-        Assert.False(o.enabled);
+        Level();
+        Transform pile = GameObject.Find("Pile").transform, mover = GameObject.Find("Mover").transform, spinner = GameObject.Find("Spinner").transform;
+        Play("wait 0.25");
+        Assert.True(mover.position.x > 3.3f && pile.position.z < 1);
+        Play("wait 0.75");
+        Assert.True(mover.position.x < 2.3f);
+        Play("wait 0.5");
+        Assert.True(pile.position.z > 1.5f);
+        Play("wait 1");
+        Assert.True(pile.position.z < 1 && pile.position.x == 4);
+        Assert.Equal(268.5f, spinner.eulerAngles.y, 1);
     }
 
     [Fact]
@@ -157,13 +131,16 @@ public class PartsTests : GameTest
         Engine.Frame();
         Find<InfinitySpawner>("InfinitySpawner").Enemy.GetComponent<Enemy>().Walking = false;
         Player p = Find<Player>("Player");
+        FieldOfView f = p.GetComponent<FieldOfView>();
         Play("wait 6.1");
+        Assert.True(f.meshResolution == 2 && System.Array.Exists(f.viewMeshFilter.mesh.vertices, v => v.x == -2.5f));
         Assert.Equal(3, GameObject.FindGameObjectsWithTag("Enemy").Length);
         Assert.Single(GameObject.FindGameObjectsWithTag("Untagged"), g => g.name == "LightShield(Clone)");
         p.transform.position = At(0, 20);
         p.SetTo(At(0, 20));
         Engine.Frame();
         Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
+        Assert.Equal(0.5f, f.meshResolution);
         p.transform.position = Vector3.zero;
         p.SetTo(Vector3.zero);
         Play("wait 18");

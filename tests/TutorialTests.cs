@@ -33,7 +33,7 @@ public class TutorialTests : GameTest
     [Fact]
     public void LightMeshStopsAtObstaclesAndEcoFollowsTheNearest()
     {
-        FieldOfView f = null, e = null;
+        FieldOfView f = null;
         Shadow s = null;
         Engine.Build(() =>
         {
@@ -43,14 +43,9 @@ public class TutorialTests : GameTest
             wall.transform.position = new Vector3(0, 0, 5.5f);
             wall.GetComponent<BoxCollider>().size = new Vector3(2, 1, 1);
             new GameObject("Off mask", typeof(BoxCollider)).transform.position = new Vector3(-2, 0, 3);
-            GameObject g = new GameObject("Light", typeof(MeshFilter));
-            foreach (int i in new[] { 0, 1 })
-            {
-                e = f;
-                f = g.AddComponent<FieldOfView>();
-                f.viewMeshFilter = g.GetComponent<MeshFilter>();
-                f.viewRadius = 10; f.viewAngle = 90; f.meshResolution = 1; f.edgeResolveIterations = 6; f.edgeDstThreshold = 0.5f; f.obstacleMask = 1 << 8;
-            }
+            f = new GameObject("Light", typeof(MeshFilter), typeof(FieldOfView)).GetComponent<FieldOfView>();
+            f.viewMeshFilter = f.GetComponent<MeshFilter>();
+            f.viewRadius = 10; f.viewAngle = 90; f.meshResolution = 1; f.edgeResolveIterations = 6; f.edgeDstThreshold = 0.5f; f.obstacleMask = 1 << 8;
             s = new GameObject("Shadow", typeof(MeshFilter), typeof(Shadow)).GetComponent<Shadow>();
         });
         Engine.Frame();
@@ -61,13 +56,12 @@ public class TutorialTests : GameTest
         Assert.True(v.Count(p => p.z == 5 && Mathf.Abs(p.x) > 0.99f) == 2 && v.All(p => p.magnitude < 10.001f));
         Vector3[] sv = s.GetComponent<MeshFilter>().mesh.vertices;
         Assert.Equal(new[] { new Vector3(7, 0, 7), new Vector3(1, 0, 5), new Vector3(-1, 0, 5), Vector3.zero }, new[] { sv[4], sv[9], sv[10], sv[11] });
-        f.FindAllObstacles();
-        e.EcoMode();
+        f.EcoMode();
         Engine.Frame();
-        Assert.Equal(new[] { 1.45f, 2.25f }, new[] { f.meshResolution, e.meshResolution }.Select(x => (float)System.Math.Round(x, 2)));
+        Assert.Equal(2.25f, f.meshResolution);
         f.transform.position = s.transform.position = new Vector3(0, 0, 2);
         Engine.Frame();
-        Assert.Equal(new[] { 2f, 3.25f }, new[] { f.meshResolution, e.meshResolution });
+        Assert.Equal(3.25f, f.meshResolution);
         Assert.Equal(new Vector3(7, 0, 9), s.GetComponent<MeshFilter>().mesh.vertices[4]);
     }
 

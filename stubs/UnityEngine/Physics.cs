@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics and navigation, kept plain: axis-aligned box and sphere colliders, raycasts,
-// rigidbodies moved by their velocity (no gravity, no collision response), agents walking straight to their
-// destination, and trigger and collision messages for overlapping colliders.
+// rigidbodies moved by their velocity (no gravity) and parted from the solid colliders they run into, agents
+// walking straight to their destination, and trigger and collision messages for overlapping colliders.
 using System;
 using System.Collections.Generic;
 
@@ -143,22 +143,65 @@ namespace UnityEngine
             return true;
         }
 
-        static bool Overlap(Collider a, Collider b)
+        /// <summary>Whether the two overlap, with the normal from a toward b and the depth that parts them.</summary>
+        static bool Overlap(Collider a, Collider b, out Vector3 normal, out float depth)
         {
-            if (a.Radius >= 0 && b.Radius >= 0) return Vector3.Distance(a.bounds.center, b.bounds.center) < a.Radius + b.Radius;
+            if (a.Radius >= 0 && b.Radius >= 0)
+            {
+                Vector3 d = b.bounds.center - a.bounds.center;
+                normal = d == Vector3.zero ? new Vector3(1, 0, 0) : d.normalized;
+                depth = a.Radius + b.Radius - d.magnitude;
+                return depth > 0;
+            }
             if (a.Radius >= 0 || b.Radius >= 0)
             {
                 Collider s = a.Radius >= 0 ? a : b;
                 Bounds box = (s == a ? b : a).bounds;
                 Vector3 c = s.bounds.center;
                 Vector3 p = new Vector3(Math.Max(box.min.x, Math.Min(c.x, box.max.x)), Math.Max(box.min.y, Math.Min(c.y, box.max.y)), Math.Max(box.min.z, Math.Min(c.z, box.max.z)));
-                return Vector3.Distance(p, c) < s.Radius;
+                // A centre inside the box parts along the box's nearest face, as the sphere's bounds would.
+                if (c == p) Overlap(box, s.bounds, out normal, out depth);
+                else { normal = (c - p).normalized; depth = s.Radius - Vector3.Distance(p, c); }
+                if (s == a) normal = -normal;
+                return depth > 0;
             }
-            Bounds x = a.bounds, y = b.bounds;
-            return x.min.x < y.max.x && y.min.x < x.max.x && x.min.y < y.max.y && y.min.y < x.max.y && x.min.z < y.max.z && y.min.z < x.max.z;
+            Overlap(a.bounds, b.bounds, out normal, out depth);
+            return depth > 0;
         }
 
-        /// <summary>One physics step: moves bodies and agents, then sends the contact messages.</summary>
+        static void Overlap(Bounds x, Bounds y, out Vector3 normal, out float depth)
+        {
+            float[] over = { Math.Min(x.max.x, y.max.x) - Math.Max(x.min.x, y.min.x), Math.Min(x.max.y, y.max.y) - Math.Max(x.min.y, y.min.y), Math.Min(x.max.z, y.max.z) - Math.Max(x.min.z, y.min.z) };
+            int i = over[0] <= over[1] && over[0] <= over[2] ? 0 : over[1] <= over[2] ? 1 : 2;
+            Vector3 d = y.center - x.center;
+            depth = over[i];
+            normal = i == 0 ? new Vector3(d.x >= 0 ? 1 : -1, 0, 0) : i == 1 ? new Vector3(0, d.y >= 0 ? 1 : -1, 0) : new Vector3(0, 0, d.z >= 0 ? 1 : -1);
+        }
+
+        /// <summary>
+        /// Parts a solid contact: a moving body is pushed out of a static or kinematic collider and loses its speed
+        /// into it; two moving bodies part evenly and go on at one speed along the normal, as equal masses that do
+        /// not bounce.
+        /// </summary>
+        static void Respond(Rigidbody ra, Rigidbody rb, Vector3 n, float depth)
+        {
+            bool a = ra != null && !ra.isKinematic, b = rb != null && !rb.isKinematic;
+            if (!a && !b) return;
+            if (!a) { Respond(rb, ra, -n, depth); return; }
+            if (b)
+            {
+                ra.transform.position = ra.transform.position - n * (depth / 2);
+                rb.transform.position = rb.transform.position + n * (depth / 2);
+                float push = Vector3.Dot(ra.velocity - rb.velocity, n);
+                if (push > 0) { ra.velocity = ra.velocity - n * (push / 2); rb.velocity = rb.velocity + n * (push / 2); }
+                return;
+            }
+            ra.transform.position = ra.transform.position - n * depth;
+            float into = Vector3.Dot(ra.velocity, n);
+            if (into > 0) ra.velocity = ra.velocity - n * into;
+        }
+
+        /// <summary>One physics step: moves bodies and agents, parts solid contacts, then sends the contact messages.</summary>
         internal static void Step(float dt)
         {
             foreach (GameObject g in Engine.Live())
@@ -180,12 +223,14 @@ namespace UnityEngine
                 {
                     Collider a = all[i], b = all[j];
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if ((ra == null && rb == null) || ra == rb || !Overlap(a, b)) continue;
+                    Vector3 n; float depth;
+                    if ((ra == null && rb == null) || ra == rb || !Overlap(a, b, out n, out depth)) continue;
                     now[Tuple.Create(a, b)] = a.isTrigger || b.isTrigger;
+                    if (!a.isTrigger && !b.isTrigger) Respond(ra, rb, n, depth);
                 }
             foreach (var pair in now)
             {
-                bool was = contacts.ContainsKey(pair.Key);
+                bool wasTrigger, was = contacts.TryGetValue(pair.Key, out wasTrigger) && wasTrigger == pair.Value;
                 if (pair.Value) { if (!was) Contact("OnTriggerEnter", pair.Key, true); }
                 else Contact(was ? "OnCollisionStay" : "OnCollisionEnter", pair.Key, false);
             }
