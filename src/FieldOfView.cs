@@ -86,6 +86,8 @@ public class FieldOfView : MonoBehaviour {
 				meshResolution = 4 - closestD * .5f;
 				if (meshResolution > MaxShadowRes) {
 					meshResolution = MaxShadowRes;
+				} else if (meshResolution < 0.5f) {
+					meshResolution = 0.5f;
 				}
 			}
 			yield return null;
@@ -93,7 +95,7 @@ public class FieldOfView : MonoBehaviour {
 		}
 	}
 	public void EcoMode(){
-		if (StartWihEco || meshResolution > .5 && !Eco) {
+		if ((StartWihEco || meshResolution > .5) && !Eco) {
 			Eco = true;
 			StaticCubes = GameObject.FindGameObjectsWithTag ("Obstacle");
 			RigidCubes = GameObject.FindGameObjectsWithTag ("Box");
@@ -120,6 +122,9 @@ public class FieldOfView : MonoBehaviour {
 				}
 			}
 			meshResolution = 5 - closestD * .5f;
+			if (meshResolution < 0.5f) {
+				meshResolution = 0.5f;
+			}
 			yield return null;
 		}
 	}

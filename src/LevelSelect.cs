@@ -126,6 +126,7 @@ public class LevelSelect : MonoBehaviour {
         if (Application.systemLanguage == SystemLanguage.Russian) toShare = "Мне нравится #lastlight ! Если игра наберет 500 тысяч игроков, разработчик добавит 16 новых уровней! #lastlightchallenge http://lastlight.example/lastlight";
         else toShare = "i like #lastlight ! If this game will have 500 thousand players, developer will add 16 new levels! #lastlightchallenge http://lastlight.example/lastlight";
         byte[] dataToSave = screenTexture.EncodeToPNG();
+        Destroy(screenTexture);
         string destination = Path.Combine(Application.persistentDataPath, System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
         // Saved under a timestamped name in persistentDataPath so earlier shots are kept.
         File.WriteAllBytes(destination, dataToSave);
@@ -142,7 +143,7 @@ public class LevelSelect : MonoBehaviour {
         intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), toShare);
         intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), "Challenge");
 
-        intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+        intentObject.Call<AndroidJavaObject>("setType", "image/png");
 
         AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");

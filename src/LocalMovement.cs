@@ -12,8 +12,8 @@ public class LocalMovement : MonoBehaviour {
     public bool smooth;
     void Start () {
         StartPosition = transform.localPosition;
-        // Keeps x and z from the inspector but takes y from the object's world position at start.
-        ToPosition = new Vector3(ToPosition.x, transform.position.y, ToPosition.z);
+        // Keeps x and z from the inspector but takes y from the object's local position at start.
+        ToPosition = new Vector3(ToPosition.x, transform.localPosition.y, ToPosition.z);
     }
 
     void OnDrawGizmosSelected()

@@ -128,7 +128,9 @@ public class MenuController : MonoBehaviour {
 				temp.Add (Waypoints[i]);
 			
 		}
-		// Throws if no waypoint qualifies, since Random.Range(0, 0) returns 0 on an empty list.
+		// Keeps the last pick when no waypoint qualifies.
+		if (temp.Count == 0)
+			return lastPos;
 		lastPos = (Vector3)temp [Random.Range (0, temp.Count)];
 		return lastPos;
 	}

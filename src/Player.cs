@@ -68,7 +68,8 @@ public class Player : MonoBehaviour {
 	
 	}
 	public void KillByLaser(){
-		StartCoroutine (die(true));
+		if (alive)
+			StartCoroutine (die(true));
 	}
 	bool alive;
 	Transform playerTransform;

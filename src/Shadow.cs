@@ -60,9 +60,8 @@ public class Shadow : MonoBehaviour {
 	Vector3[] verticles;
 
 	void Draw(){
-		// Fixed at 50 slots: 9 for the centre and square, leaving 41 for obstacle corners, so more
-		// than about 10 fully visible obstacles would overflow.
-		verticles = new Vector3[50];
+		// 9 slots for the centre and square, then 4 for each obstacle's corners.
+		verticles = new Vector3[9 + Obstacles.Length * 4];
 
 		verticles [0] = transform.position;
 		// Points 1 to 8 are the corners and edge midpoints of a square of half-size viewRadius
@@ -83,8 +82,8 @@ public class Shadow : MonoBehaviour {
 			for(int y = 0; y < 4; y++){
 				Debug.DrawRay(transform.position, (Obstacles[i].points[y] - transform.position)*2);
 					if (Physics.Raycast (transform.position, Obstacles [i].points [y] - transform.position, out hit, viewRadius)) {
-						// Only keeps a corner when the ray lands exactly on it; exact float
-						// equality means most hits do not match.
+						// Only keeps a corner when the ray lands on it, not on a face in front
+						// of it; == on vectors allows for float error.
 						if (hit.point == Obstacles [i].points [y]) {
 							verticles [j] = hit.point;
 							j++;
@@ -110,6 +109,7 @@ public class Shadow : MonoBehaviour {
 
 		viewMesh.Clear();
 		viewMesh.vertices = verticles;
+		viewMesh.triangles = triangles;
 
 		viewMesh.RecalculateNormals();
 	}

@@ -62,6 +62,9 @@ public class LevelTests : GameTest
         Do(Enemy);
         Assert.True(!Boom && Find<Player>("Player").l.range <= 0 && GameManager.fails == 3 && !Gm.WatchIcon.enabled);
         Assert.Equal("You can change difficulty\nin settings.", Find<UnityEngine.UI.Text>("TutorialText").text);
+        GameObject.Find("Player").transform.position = new Vector3(-3.5f, 0, -5);
+        Play("wait 1");
+        Assert.True(!Boom && GameManager.fails == 3);
         Play("click GameManager BackToMenu", "wait 0.1");
         Assert.True(Scene == "LevelSelect" && GameManager.fails == 0);
     }

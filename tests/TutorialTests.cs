@@ -33,7 +33,7 @@ public class TutorialTests : GameTest
     [Fact]
     public void LightMeshStopsAtObstaclesAndEcoFollowsTheNearest()
     {
-        FieldOfView f = null;
+        FieldOfView f = null, e = null;
         Shadow s = null;
         Engine.Build(() =>
         {
@@ -47,6 +47,10 @@ public class TutorialTests : GameTest
             f.viewMeshFilter = f.GetComponent<MeshFilter>();
             f.viewRadius = 10; f.viewAngle = 90; f.meshResolution = 1; f.edgeResolveIterations = 6; f.edgeDstThreshold = 0.5f; f.obstacleMask = 1 << 8;
             s = new GameObject("Shadow", typeof(MeshFilter), typeof(Shadow)).GetComponent<Shadow>();
+            e = new GameObject("Far light", typeof(MeshFilter), typeof(FieldOfView)).GetComponent<FieldOfView>();
+            e.viewMeshFilter = e.GetComponent<MeshFilter>();
+            e.viewRadius = 10; e.viewAngle = 90; e.meshResolution = 0.5f; e.StartWihEco = true;
+            e.transform.position = new Vector3(0, 0, -3.5f);
         });
         Engine.Frame();
         Vector3[] v = f.viewMeshFilter.mesh.vertices;
@@ -56,6 +60,8 @@ public class TutorialTests : GameTest
         Assert.True(v.Count(p => p.z == 5 && Mathf.Abs(p.x) > 0.99f) == 2 && v.All(p => p.magnitude < 10.001f));
         Vector3[] sv = s.GetComponent<MeshFilter>().mesh.vertices;
         Assert.Equal(new[] { new Vector3(7, 0, 7), new Vector3(1, 0, 5), new Vector3(-1, 0, 5), Vector3.zero }, new[] { sv[4], sv[9], sv[10], sv[11] });
+        Assert.Equal(new[] { 0, 2, 1, 1, 2, 3 }, s.GetComponent<MeshFilter>().mesh.triangles);
+        Assert.Equal(0.5f, e.meshResolution);
         f.EcoMode();
         Engine.Frame();
         Assert.Equal(2.25f, f.meshResolution);
@@ -63,6 +69,10 @@ public class TutorialTests : GameTest
         Engine.Frame();
         Assert.Equal(3.25f, f.meshResolution);
         Assert.Equal(new Vector3(7, 0, 9), s.GetComponent<MeshFilter>().mesh.vertices[4]);
+        f.viewRadius = 12;
+        f.transform.position = new Vector3(0, 0, -20);
+        Engine.Frame();
+        Assert.Equal(0.5f, f.meshResolution);
     }
 
     [Fact]
