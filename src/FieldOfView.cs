@@ -58,7 +58,7 @@ public class FieldOfView : MonoBehaviour {
 			}
 			AllBounds = new Vector3[Obstacles.Length*4];
 			UpdateDynamicObastacles (0);
-			StartCoroutine (FindClosest2 ());
+			StartCoroutine (FindClosestCorner ());
 		}
 	}
 	void UpdateDynamicObastacles(int i){
@@ -71,7 +71,7 @@ public class FieldOfView : MonoBehaviour {
 			}
 		}
 	}
-	IEnumerator FindClosest2(){
+	IEnumerator FindClosestCorner(){
 		while (Eco) {
 			float closestD = viewRadius;
 			for (int i = 0; i < AllBounds.Length; i++) {

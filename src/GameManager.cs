@@ -126,7 +126,7 @@ public class GameManager : MonoBehaviour {
     /// Waits 0.15 s and to end of frame so the death scene is drawn, then renders the camera into
     /// rt for Share to read.
     /// </summary>
-    IEnumerator SS()
+    IEnumerator RenderScreenShot()
     {
         yield return new WaitForSeconds(0.15f);
 		yield return new WaitForEndOfFrame();
@@ -140,7 +140,7 @@ public class GameManager : MonoBehaviour {
     {
         // Stopping the fps loop here keeps effects from switching during the death screen.
         ended = true;
-        StartCoroutine(SS());
+        StartCoroutine(RenderScreenShot());
     }
 
     public static int fails;

@@ -105,7 +105,7 @@ public class LevelSelect : MonoBehaviour {
     }
 
 
-    IEnumerator S()
+    IEnumerator ShareScreenShot()
     {
         // Waits for the end of the frame so rendering for that frame is complete before ShareCam
         // renders into its own screen-sized texture.
@@ -159,7 +159,7 @@ public class LevelSelect : MonoBehaviour {
 
     public void Share()
     {
-        StartCoroutine(S());
+        StartCoroutine(ShareScreenShot());
     }
 
     /// <summary>
