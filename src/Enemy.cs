@@ -35,12 +35,10 @@ public class Enemy : MonoBehaviour {
 	public void die(){
 		if(alive){
 			alive = false;
-			ParticleSystem.EmissionModule em;
 			ParticleSystem w = GetComponentInChildren<ParticleSystem> ();
-			em = GetComponentInChildren<ParticleSystem> ().emission;
 			Instantiate (particles, transform.position, particles.transform.rotation);
 			w.transform.parent = null;
-			em = w.emission;
+			ParticleSystem.EmissionModule em = w.emission;
 			em.enabled = false;
 			gameObject.SetActive (false);
 		}

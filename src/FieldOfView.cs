@@ -31,13 +31,12 @@ public class FieldOfView : MonoBehaviour {
 			thisBox = c;
 		}
 		public Vector3[] GetEdges(){
-			Vector3[] temp = new Vector3[]{
+			return new Vector3[]{
 				new Vector3(thisBox.bounds.max.x, yPos,thisBox.bounds.max.z),
 				new Vector3(thisBox.bounds.max.x, yPos,thisBox.bounds.min.z),
 				new Vector3(thisBox.bounds.min.x, yPos,thisBox.bounds.max.z),
 				new Vector3(thisBox.bounds.min.x, yPos,thisBox.bounds.min.z),
 			};
-			return temp;
 		}
 	}
 	static float yPos;
@@ -62,7 +61,7 @@ public class FieldOfView : MonoBehaviour {
 		}
 	}
 	void UpdateDynamicObastacles(int i){
-		int n = (i) * (4);
+		int n = i * 4;
 		for (int j = i; j < Obstacles.Length; j++) {
 			Vector3[] us = Obstacles [j].GetEdges();
 			for (int h = 0; h < us.Length; h ++) {

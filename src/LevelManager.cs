@@ -178,10 +178,9 @@ public class LevelManager : MonoBehaviour, IRewardedVideoAdListener
     /// </summary>
     string SetBoolKey(string array, int id, bool key)
     {
-        char[] array_ = array.ToCharArray();
-        array_[id] = key ? '1' : '0';
-        array = new string(array_);
-        return array;
+        char[] chars = array.ToCharArray();
+        chars[id] = key ? '1' : '0';
+        return new string(chars);
     }
 
     /// <summary>
@@ -189,7 +188,7 @@ public class LevelManager : MonoBehaviour, IRewardedVideoAdListener
     /// </summary>
     bool GetBoolKey(string array, int id)
     {
-        return (array[id] == '1') ? true : false;
+        return array[id] == '1';
     }
 
     /// <summary>

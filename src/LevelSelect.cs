@@ -199,7 +199,7 @@ public class LevelSelect : MonoBehaviour {
         Application.targetFrameRate = 60;
         a = GetComponent<Animator>();
         unlocka = UnlockPanel.GetComponent<Animator>();
-        float aspect = (float)Screen.width / (float)Screen.height;
+        float aspect = (float)Screen.width / Screen.height;
         // An aspect ratio close to 0.75, for example 1536 by 2048, shrinks the level panel to 90%
         // and lowers the slider by 65 units.
         if (aspect > 0.74f && aspect < 0.76f)

@@ -13,13 +13,11 @@ public class Shadow : MonoBehaviour {
 			points = GetEdges (c);
 		}
 		Vector3[] GetEdges(BoxCollider thisBox){
-			
-			Vector3[] result = new Vector3[]{
+			return new Vector3[]{
 				new Vector3(thisBox.bounds.max.x, yPos, thisBox.bounds.max.z), 
 				new Vector3(thisBox.bounds.max.x, yPos, thisBox.bounds.min.z), 
 				new Vector3(thisBox.bounds.min.x, yPos, thisBox.bounds.max.z),
 				new Vector3(thisBox.bounds.min.x, yPos, thisBox.bounds.min.z)};
-			return result;
 		}
 	}
 	GameObject[] temp;

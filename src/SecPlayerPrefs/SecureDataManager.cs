@@ -51,11 +51,9 @@ namespace SecPlayerPrefs
                 // a default-constructed object.
                 return default(T) != null ? default(T) : new T();
             }
-            var loaded = SecurePlayerPrefs.GetString(this.key);
             // XmlSerializer throws if the stored string is not valid XML for T, and nothing here
             // catches it, so the constructor throws too.
-            var newList = this.DeserializeObject(loaded);
-            return newList;
+            return this.DeserializeObject(SecurePlayerPrefs.GetString(this.key));
         }
         /// <summary>
         /// Сериализует и сохраняет данные.
@@ -74,17 +72,13 @@ namespace SecPlayerPrefs
         /// <returns>Кодированная в строку информация.</returns>
         private string SerializeObject(T pObject)
         {
-            string xmlizedString = null;
             MemoryStream memoryStream = new MemoryStream();
             XmlSerializer xs = new XmlSerializer(typeof(T));
 
             XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
             xs.Serialize(xmlTextWriter, pObject);
-            // BaseStream is the memoryStream passed to the writer, so ToArray returns the UTF-8
-            // XML bytes the writer produced.
-            memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-            xmlizedString = UTF8ByteArrayToString(memoryStream.ToArray());
-            return xmlizedString;
+            // The writer wrote into memoryStream, so ToArray returns the UTF-8 XML bytes it produced.
+            return UTF8ByteArrayToString(memoryStream.ToArray());
         }
         /// <summary>
         /// Десереализует (раскодирует из строку) объект.
@@ -107,8 +101,7 @@ namespace SecPlayerPrefs
         private static string UTF8ByteArrayToString(byte[] characters)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            string constructedString = encoding.GetString(characters);
-            return constructedString;
+            return encoding.GetString(characters);
         }
         /// <summary>
         /// Преобразует строку в массив байт UTF-8.
@@ -118,8 +111,7 @@ namespace SecPlayerPrefs
         private static byte[] StringToUTF8ByteArray(string pXmlString)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
     }
 }
